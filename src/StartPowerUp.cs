@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class StartPowerUp : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
