@@ -71,7 +71,6 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
                 powerUpSlot.pickUpToStartPowerUp = this;
                 powerUpSlot.storePowerUpInSlot(type);
             }
-            // No shown code clears inCooldown, so the pickup stays disabled once taken.
             PickupCooldown();
         }
     }
@@ -105,6 +104,14 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
     {
         inCooldown = true;
         pickupRenderer.color = disabled;
+        CancelInvoke(nameof(EndCooldown));
+        Invoke(nameof(EndCooldown), pickupCooldown);
+    }
+
+    void EndCooldown()
+    {
+        inCooldown = false;
+        pickupRenderer.color = enabled;
     }
 
     /// <summary>
@@ -238,7 +245,7 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
             bool boolean = (bool)stream.ReceiveNext();
             if (boolean == false && inCooldown == true)
             {
-                pickupRenderer.color = disabled;
+                pickupRenderer.color = enabled;
             }
             inCooldown = boolean;
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DigitalRubyShared;
 using UnityEngine;
 using UnityEngine.Events;
 using Lean.Pool;
@@ -151,6 +150,7 @@ public PlayerInfo playerInfo {
     }
     private void Update()
     {
+        _physics.inWater = transform.position.y < waterHeight;
     }
 
     public void DestroyPlatform(int platformID) {

@@ -1,0 +1,57 @@
+using UnityEngine;
+using Xunit;
+
+public class GameResultTests : EngineTest
+{
+    static PlayerInfo Info(PhotonPlayer player)
+    {
+        PlayerInfo info = ScriptableObject.CreateInstance<PlayerInfo>();
+        info.photonPlayer = player;
+        return info;
+    }
+
+    [Fact]
+    public void FinishOrderKeepsTwoFinishersAndTheClientsPlace()
+    {
+        PlayerInfo bot = Info(new PhotonPlayer(false, -1, "Momo"));
+        PlayerInfo client = Info(PhotonNetwork.player);
+        GameResult.ResetResults();
+
+        GameResult.PlayerFinished(bot, 12f);
+        GameResult.PlayerFinished(client, float.NaN);
+        GameResult.PlayerFinished(bot, 20f);
+
+        Assert.Equal(new[] { bot, client }, GameResult.Instance.finishOrder);
+        Assert.Equal(new[] { 12f, float.NaN }, GameResult.Instance.finishTimes);
+        Assert.Equal(1, GameResult.Instance.playerClientIndex);
+    }
+
+    [Fact]
+    public void BestTimeStoresTheFirstWriteThenKeepsTheSmallestRealTime()
+    {
+        Assert.True(float.IsNaN(GameResult.BestTime));
+        GameResult.BestTime = float.NaN;
+        Assert.True(PlayerPrefs.HasKey("BestTime"));
+        GameResult.BestTime = 40f;
+        Assert.Equal(40f, GameResult.BestTime);
+        GameResult.BestTime = 50f;
+        GameResult.BestTime = float.NaN;
+        Assert.Equal(40f, GameResult.BestTime);
+        GameResult.BestTime = 30f;
+        Assert.Equal(30f, GameResult.BestTime);
+    }
+
+    [Fact]
+    public void WinsAndLossesCountAndQuittingLosesOnlyARunningRace()
+    {
+        GameResult.AddWin();
+        GameResult.AddWin();
+        GameResult.AddLoss();
+        GameResult.OnApplicationQuit();
+        GameResult.raceEnded = true;
+        GameResult.OnApplicationQuit();
+
+        Assert.Equal(2, PlayerPrefs.GetInt("Wins"));
+        Assert.Equal(2, PlayerPrefs.GetInt("Losses"));
+    }
+}
