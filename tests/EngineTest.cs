@@ -18,14 +18,12 @@ public abstract class EngineTest
         PauseMenu.GameIsPaused = false;
     }
 
-    /// <summary>Steps frames until that much game time has passed.</summary>
+    /// <summary>Steps the frames of that many seconds.</summary>
     protected static void Run(float seconds)
     {
-        float end = Time.time + seconds - 0.001f;
-        do
+        for (int i = Mathf.RoundToInt(seconds / Frame); i > 0; i--)
         {
             Engine.Step(Frame);
         }
-        while (Time.time < end);
     }
 }

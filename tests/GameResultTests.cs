@@ -55,3 +55,41 @@ public class GameResultTests : EngineTest
         Assert.Equal(2, PlayerPrefs.GetInt("Losses"));
     }
 }
+
+public class StatisticsTests : EngineTest
+{
+    static TMPro.TextMeshProUGUI Text(string label)
+    {
+        var text = new GameObject(label).AddComponent<TMPro.TextMeshProUGUI>();
+        text.text = label;
+        return text;
+    }
+
+    static Statistics Show()
+    {
+        Statistics stats = Builder.Make<Statistics>("Statistics", s =>
+        {
+            s.winsText = Text("Wins:");
+            s.lossesText = Text("Losses:");
+            s.bestTimeText = Text("Best:");
+        });
+        Engine.Step(Frame);
+        return stats;
+    }
+
+    [Fact]
+    public void ShowsDashesUntilValuesAreSaved()
+    {
+        Statistics empty = Show();
+        Assert.Equal("Best: –", empty.bestTimeText.text);
+        Assert.Equal("Wins: –", empty.winsText.text);
+
+        PlayerPrefs.SetInt("Wins", 3);
+        PlayerPrefs.SetInt("Losses", 2);
+        PlayerPrefs.SetFloat("BestTime", 75.456f);
+        Statistics saved = Show();
+        Assert.Equal("Wins:3", saved.winsText.text);
+        Assert.Equal("Losses:2", saved.lossesText.text);
+        Assert.Equal("Best:01:15.46", saved.bestTimeText.text);
+    }
+}

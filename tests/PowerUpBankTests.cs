@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class PowerUpBankTests : EngineTest
+{
+    class Metadata : PowerUpMetadata { }
+
+    class CountedPowerUp : PowerUp
+    {
+        public readonly List<string> Calls = new List<string>();
+        public CountedPowerUp() : base(new Metadata()) { }
+        protected override bool OnUseStart(Platformer user, Platformer[] targets = null) { Calls.Add("start"); return true; }
+        protected override bool OnUseUpdate(Platformer user, Platformer[] targets = null) { Calls.Add("update"); return Calls.Count < 4; }
+        protected override void OnUseEnd(Platformer user, Platformer[] targets = null) { Calls.Add("end"); base.OnUseEnd(user, targets); }
+    }
+
+    [Fact]
+    public void LooksPowerUpsUpByPickupName()
+    {
+        Assert.False(PowerUpBank.TryGetPowerUp("Fish", out PowerUp none));
+        Assert.Null(none);
+        Assert.Null(PowerUpBank.GetRandomPowerUp());
+
+        var fish = new CountedPowerUp();
+        Builder.Make<PowerUpBank>("Bank", b => Builder.Set(b, "PowerUpBankItems", new List<PowerUpBankItem> { new PowerUpBankItem { PickupName = "Fish", PowerUpPrefab = fish } }));
+
+        Assert.True(PowerUpBank.TryGetPowerUp("Fish", out PowerUp found));
+        Assert.Same(fish, found);
+        Assert.False(PowerUpBank.TryGetPowerUp("Popsicle", out found));
+        Assert.Same(fish, PowerUpBank.GetRandomPowerUp());
+    }
+
+    [Fact]
+    public void DoUseStartsUpdatesOncePerFrameWhileAskedAndEnds()
+    {
+        var powerUp = new CountedPowerUp();
+        Builder.Make<AwakeStartTest>("Runner").StartCoroutine(powerUp.doUse(null));
+        Assert.Equal(new[] { "start" }, powerUp.Calls);
+
+        Engine.Step(Frame);
+        Assert.Equal(new[] { "start", "update" }, powerUp.Calls);
+        Run(1f);
+        Assert.Equal(new[] { "start", "update", "update", "update", "end" }, powerUp.Calls);
+    }
+}
