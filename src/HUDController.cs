@@ -15,7 +15,7 @@ public class HUDController : MonoBehaviour
     public TextMeshProUGUI countdownText;
     [Tooltip("Image that carries a picked-up power-up to the slot")]
     public Image powerUpImage;
-    public RectTransform powerUpSlot;
+    public Transform powerUpSlot;
 
     private void Update()
     {

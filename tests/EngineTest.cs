@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in is static, so the tests run one at a time.
@@ -25,5 +26,34 @@ public abstract class EngineTest
         {
             Engine.Step(Frame);
         }
+    }
+
+    /// <summary>Loads the example's Level1 and runs the frame in which the race starts.</summary>
+    protected static GameController LoadLevel1()
+    {
+        Level1.Register();
+        SceneManager.LoadScene("Level1");
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        return GameController.Instance;
+    }
+
+    /// <summary>Racer 0 is the local player, racer 1 the bot.</summary>
+    protected static NetworkPlatformer Racer(int number)
+    {
+        return GameController.Instance.platformers[number];
+    }
+
+    protected static void StopBot()
+    {
+        PlatformerAI ai = Racer(1).GetComponent<PlatformerAI>();
+        ai.enabled = false;
+        ai.CancelInvoke();
+    }
+
+    protected static void Place(NetworkPlatformer racer, float x, float y)
+    {
+        racer.Rigidbody.position = new Vector2(x, y);
+        racer.Rigidbody.velocity = Vector2.zero;
     }
 }
