@@ -74,7 +74,9 @@ public static class Level1
         Pickup("Popsicle", PowerUpTypes.Popsicle, 8f, -1.5f, GameObject.Prefab("PopsicleEffect"));
         Pickup("Fish", PowerUpTypes.Fish, 28f, WaterHeight, Effect<FishEffectBehaviour>("FishEffect"));
         Pickup("Snowflake", PowerUpTypes.Snowflake, 34f, -1.5f, GameObject.Prefab("SnowflakeEffect"));
-        Pickup("Icicles", PowerUpTypes.Icicles, 46f, -1.5f, Effect<DestroyPlatform>("IciclesEffect"));
+        GameObject icicles = Effect<DestroyPlatform>("IciclesEffect");
+        icicles.GetComponent<DestroyPlatform>().penguinHitSource = icicles.AddComponent<AudioSource>();
+        Pickup("Icicles", PowerUpTypes.Icicles, 46f, -1.5f, icicles);
 
         Make<FinalPlatform>("FinalPlatform", f =>
         {
