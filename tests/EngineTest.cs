@@ -17,6 +17,7 @@ public abstract class EngineTest
         Engine.Reset();
         GameResult.raceEnded = false;
         PauseMenu.GameIsPaused = false;
+        StartMenuOptions.Instance.Screen = StartMenuScreen.MainMenu;
     }
 
     /// <summary>Steps the frames of that many seconds.</summary>
