@@ -198,7 +198,7 @@ public static class Level1
     }
 
     /// <summary>
-    /// A one-way platform, 2 wide and 0.3 high around its position. The root's layer and effector
+    /// A one-way platform, 2 wide and 0.3 high below its position. The root's layer and effector
     /// mask are set per owner; the child on BuiltPlatform lets creation find platforms nearby.
     /// </summary>
     static GameObject PlatformPrefab()
@@ -210,6 +210,7 @@ public static class Level1
         platform.AddComponent<Animator>().runtimeAnimatorController = PlatformController("Platform");
         BoxCollider2D solid = platform.AddComponent<BoxCollider2D>();
         solid.size = new Vector2(2f, 0.3f);
+        solid.offset = new Vector2(0f, -0.15f);
         platform.AddComponent<PlatformEffector2D>().colliderMask = LayerMask.GetMask("Player", "Enemy");
         PlatformBehavior behavior = platform.AddComponent<PlatformBehavior>();
         behavior.platformCollider = solid;
@@ -219,6 +220,7 @@ public static class Level1
         BoxCollider2D area = built.AddComponent<BoxCollider2D>();
         area.isTrigger = true;
         area.size = solid.size;
+        area.offset = solid.offset;
         return platform;
     }
 

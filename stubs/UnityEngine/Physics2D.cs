@@ -2,9 +2,10 @@
 // body falls with gravity and moves by its velocity; a kinematic one moves by its velocity alone.
 // Each step pushes a dynamic body's solid colliders out of the solid colliders that are static or
 // kinematic, along the shallower axis, and takes away its speed into the surface. A
-// PlatformEffector2D blocks only the layers in its mask, and only from above. Contacts and trigger
-// overlaps that begin send OnCollisionEnter2D and OnTriggerEnter2D to both sides. Colliders are
-// boxes: a circle counts as its bounding box. Queries hit triggers unless a ContactFilter2D says not.
+// PlatformEffector2D blocks only the layers in its mask, and only bodies that come down from above.
+// Contacts and trigger overlaps that begin send OnCollisionEnter2D and OnTriggerEnter2D to both
+// sides. Colliders are boxes: a circle counts as its bounding box. Queries hit triggers unless a
+// ContactFilter2D says not.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -213,7 +214,7 @@ namespace UnityEngine
             {
                 float previousBottom = previous.y + own.offset.y - own.extents.y;
                 if ((effector.useColliderMask && (effector.colliderMask & (1 << body.gameObject.layer)) == 0)
-                    || previousBottom < other.max.y - 0.05f)
+                    || body.velocity.y > 0f || previousBottom < other.max.y - 0.05f)
                 {
                     return false;
                 }
@@ -253,7 +254,7 @@ namespace UnityEngine
 
         static bool Slab(float origin, float direction, float min, float max, ref float near, ref float far)
         {
-            if (Math.Abs(direction) < 1e-6f) return origin >= min && origin <= max;
+            if (Math.Abs(direction) < 1e-6f) return origin >= min - 1e-4f && origin <= max + 1e-4f;
             float t1 = (min - origin) / direction, t2 = (max - origin) / direction;
             near = Math.Max(near, Math.Min(t1, t2));
             far = Math.Min(far, Math.Max(t1, t2));
