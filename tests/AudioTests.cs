@@ -4,13 +4,6 @@ using Xunit;
 
 public class AudioTests : EngineTest
 {
-    static PlayerInfo Info(PhotonPlayer player)
-    {
-        PlayerInfo info = ScriptableObject.CreateInstance<PlayerInfo>();
-        info.photonPlayer = player;
-        return info;
-    }
-
     static AudioManager MakeAudio()
     {
         return Builder.Make<AudioManager>("Audio", a => a.sounds = new[]

@@ -52,6 +52,22 @@ public abstract class EngineTest
         ai.CancelInvoke();
     }
 
+    protected static PlayerInfo Info(PhotonPlayer player)
+    {
+        PlayerInfo info = ScriptableObject.CreateInstance<PlayerInfo>();
+        info.photonPlayer = player;
+        return info;
+    }
+
+    /// <summary>A touch pressed at one world point and released at another in the next frame.</summary>
+    protected static void Touch(Vector3 from, Vector3 to)
+    {
+        Input.PressMouse(Camera.main.WorldToScreenPoint(from));
+        Engine.Step(Frame);
+        Input.ReleaseMouse(Camera.main.WorldToScreenPoint(to));
+        Engine.Step(Frame);
+    }
+
     protected static void Place(NetworkPlatformer racer, float x, float y)
     {
         racer.Rigidbody.position = new Vector2(x, y);

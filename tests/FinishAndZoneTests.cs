@@ -27,7 +27,7 @@ public class FinishAndZoneTests : EngineTest
         Run(1.5f);
         Assert.Equal(new[] { bot.Platformer, player.Platformer }, finished);
         Assert.True(player.Rigidbody.isKinematic);
-        Assert.Equal("Win", player.GetComponent<Animator>().currentState);
+        Assert.True(System.Array.Find(AudioManager.instance.sounds, s => s.name == "dodoWin").source.isPlaying);
         Assert.False(bot.Rigidbody.isKinematic);
     }
 

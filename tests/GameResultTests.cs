@@ -3,13 +3,6 @@ using Xunit;
 
 public class GameResultTests : EngineTest
 {
-    static PlayerInfo Info(PhotonPlayer player)
-    {
-        PlayerInfo info = ScriptableObject.CreateInstance<PlayerInfo>();
-        info.photonPlayer = player;
-        return info;
-    }
-
     [Fact]
     public void FinishOrderKeepsTwoFinishersAndTheClientsPlace()
     {

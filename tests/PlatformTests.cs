@@ -9,14 +9,6 @@ public class PlatformTests : EngineTest
         return Assert.Single(racer.Platformer.SpawnedPlatforms).Value;
     }
 
-    static void Touch(Vector3 from, Vector3 to)
-    {
-        Input.PressMouse(Camera.main.WorldToScreenPoint(from));
-        Engine.Step(Frame);
-        Input.ReleaseMouse(Camera.main.WorldToScreenPoint(to));
-        Engine.Step(Frame);
-    }
-
     [Fact]
     public void CreationGoesThroughTheMasterOnlyWhenAllowedAndUsesTheOwnersLayers()
     {

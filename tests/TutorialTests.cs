@@ -70,14 +70,6 @@ public class TutorialTests : EngineTest
         return Racer(0);
     }
 
-    static void Tap(Vector3 from, Vector3 to)
-    {
-        Input.PressMouse(Camera.main.WorldToScreenPoint(from));
-        Engine.Step(Frame);
-        Input.ReleaseMouse(Camera.main.WorldToScreenPoint(to));
-        Engine.Step(Frame);
-    }
-
     /// <summary>Presses a popup's button, then plays until the next popup freezes the player.</summary>
     static void Next(UnityAction button, GameObject popup, NetworkPlatformer player, Action play = null)
     {
@@ -101,17 +93,17 @@ public class TutorialTests : EngineTest
         Assert.True(tutorial.dodoArrowAnim.enabled);
 
         Next(tutorial.StartRacing, tutorial.beforeJumpPopup, player);
-        Next(tutorial.StartingJump, tutorial.afterJumpPopup, player, () => Tap(Vector3.zero, Vector3.zero));
+        Next(tutorial.StartingJump, tutorial.afterJumpPopup, player, () => Touch(Vector3.zero, Vector3.zero));
         Next(tutorial.StartingCreation, tutorial.afterCreationPopup, player, () =>
         {
-            Tap(Vector3.zero, Vector3.zero);
+            Touch(Vector3.zero, Vector3.zero);
             Assert.Single(player.Platformer.SpawnedPlatforms);
         });
         tutorial.StartingDestruction();
-        Tap(new Vector3(16f, 0f, 0f), new Vector3(16f, -2f, 0f));
+        Touch(new Vector3(16f, 0f, 0f), new Vector3(16f, -2f, 0f));
         Next(() => { }, tutorial.afterDestructionPopup, player);
         Next(tutorial.StartingSwim, tutorial.swimPopup, player);
-        Next(tutorial.OnBeginSwim, tutorial.afterSwimPopup, player, () => Tap(Vector3.zero, Vector3.zero));
+        Next(tutorial.OnBeginSwim, tutorial.afterSwimPopup, player, () => Touch(Vector3.zero, Vector3.zero));
         Next(tutorial.BeforePowerup, tutorial.powerupPopup, player);
         tutorial.OnBeforeActivate();
         Run(1.1f);

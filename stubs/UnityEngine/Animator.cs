@@ -59,15 +59,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Stand-in: the name of the state the animator is in.</summary>
-        public string currentState { get { Build(); return m_Built == null ? null : m_Built.states[m_State].name; } }
-
-        public float GetFloat(string name) { return m_Floats.TryGetValue(StringToHash(name), out float f) ? f : 0f; }
         public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
         public int GetInteger(string name) { return m_Integers.TryGetValue(StringToHash(name), out int i) ? i : 0; }
         public void SetInteger(string name, int value) { m_Integers[StringToHash(name)] = value; }
         public void SetLayerWeight(int layerIndex, float weight) { m_LayerWeights[layerIndex] = weight; }
-        public float GetLayerWeight(int layerIndex) { return m_LayerWeights.TryGetValue(layerIndex, out float w) ? w : 0f; }
 
         public static int StringToHash(string name)
         {
