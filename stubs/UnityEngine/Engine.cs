@@ -136,8 +136,6 @@ namespace UnityEngine
             return s_Methods[key] = found;
         }
 
-        internal static bool Has(object target, string name) { return Method(target.GetType(), name) != null; }
-
         /// <summary>Calls the method of that name, if the target has one, and returns its result.</summary>
         internal static object Send(object target, string name, params object[] args)
         {

@@ -224,7 +224,7 @@ namespace UnityEngine
         Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
 
-        public Quaternion rotation { get; set; }
+        public Quaternion rotation { get; set; } = Quaternion.identity;
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Transform parent { get { return m_Parent; } set { SetParent(value); } }
 
