@@ -25,6 +25,22 @@ public class BotTests : EngineTest
     }
 
     [Fact]
+    public void AfterAJumpFromTheGroundTheBotBuildsWhereItsArcComesDownToItsAim()
+    {
+        LoadLevel1();
+        NetworkPlatformer bot = Racer(1);
+        Run(0.5f);
+        bot.DoJump();
+        Run(1.5f);
+
+        PlatformBehavior built = Assert.Single(bot.Platformer.SpawnedPlatforms).Value;
+        float aim = Vector2.SignedAngle(Vector2.right, new Vector2(5f, 2f));
+        Vector3 predicted = Object.FindObjectOfType<PredictionDummy>().GetPositionByAngle(aim, 5f);
+        Assert.Equal(predicted.x, built.transform.position.x, 2);
+        Assert.Equal(predicted.y - 0.15f, built.transform.position.y, 2);
+    }
+
+    [Fact]
     public void InTheRaceTheBotJumpsOutOfTheWaterAndBuildsAlongItsArc()
     {
         LoadLevel1();
