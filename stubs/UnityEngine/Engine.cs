@@ -158,7 +158,7 @@ namespace UnityEngine
         {
             foreach (Behaviour b in Live<Behaviour>())
             {
-                if ((b.m_Started || !startedOnly) && b.isActiveAndEnabled) Send(b, name, args);
+                if (b.m_Started || !startedOnly) Send(b, name, args);
             }
         }
 
@@ -204,7 +204,7 @@ namespace UnityEngine
                 ran = false;
                 foreach (Behaviour b in Live<Behaviour>())
                 {
-                    if (b.m_Started || !b.m_Awoken || !b.isActiveAndEnabled) continue;
+                    if (b.m_Started || !b.m_Awoken) continue;
                     b.m_Started = true;
                     ran = true;
                     Send(b, "Start");
