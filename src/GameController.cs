@@ -191,6 +191,19 @@ public class GameController : PunBehaviour
         }
 
         GameResult.raceEnded = true;
+        var result = GameResult.Instance;
+        if (result.playerClientIndex == 0)
+        {
+            GameResult.AddWin();
+        }
+        else
+        {
+            GameResult.AddLoss();
+        }
+        if (!float.IsNaN(result.finishTimes[result.playerClientIndex]))
+        {
+            GameResult.BestTime = result.finishTimes[result.playerClientIndex];
+        }
         SceneManager.LoadScene("FinishLine");
     }
 

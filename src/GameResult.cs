@@ -14,7 +14,8 @@ public class GameResult : MonoBehaviour
     public List<float> finishTimes;
     public int playerClientIndex;
     /// <summary>
-    /// Static, so it survives scene loads; it is set when the finish countdown ends.
+    /// Static, so it survives scene loads; it is set when the finish countdown ends and cleared by
+    /// ResetResults.
     /// </summary>
     public static bool raceEnded = false;
     private const int MAX_PLAYERS = 2;
@@ -90,6 +91,7 @@ public class GameResult : MonoBehaviour
     {
         Instance.finishOrder = new List<PlayerInfo>(MAX_PLAYERS);
         Instance.finishTimes = new List<float>(MAX_PLAYERS);
+        raceEnded = false;
     }
 
     public static float BestTime

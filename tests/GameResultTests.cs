@@ -35,7 +35,7 @@ public class GameResultTests : EngineTest
     }
 
     [Fact]
-    public void WinsAndLossesCountAndQuittingLosesOnlyARunningRace()
+    public void WinsAndLossesCountAndQuittingLosesOnlyARunningRaceUntilTheNextReset()
     {
         GameResult.AddWin();
         GameResult.AddWin();
@@ -43,9 +43,12 @@ public class GameResultTests : EngineTest
         GameResult.OnApplicationQuit();
         GameResult.raceEnded = true;
         GameResult.OnApplicationQuit();
+        Assert.Equal(2, PlayerPrefs.GetInt("Losses"));
+        GameResult.ResetResults();
+        GameResult.OnApplicationQuit();
 
         Assert.Equal(2, PlayerPrefs.GetInt("Wins"));
-        Assert.Equal(2, PlayerPrefs.GetInt("Losses"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Losses"));
     }
 }
 

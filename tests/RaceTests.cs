@@ -33,6 +33,22 @@ public class RaceTests : EngineTest
         Assert.Equal(new[] { botInfo, playerInfo }, GameResult.Instance.finishOrder);
         Assert.InRange(GameResult.Instance.finishTimes[0], 5f, Time.time - 3f);
         Assert.True(float.IsNaN(GameResult.Instance.finishTimes[1]));
+        Assert.Equal(1, PlayerPrefs.GetInt("Losses"));
+        Assert.False(PlayerPrefs.HasKey("Wins") || PlayerPrefs.HasKey("BestTime"));
+    }
+
+    [Fact]
+    public void APlayerWhoFinishesFirstCountsAWinAndItsBestTime()
+    {
+        LoadLevel1();
+        StopBot();
+        Place(Racer(0), 56f, 3f);
+        Run(10f);
+
+        Assert.Equal("FinishLine", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, PlayerPrefs.GetInt("Wins"));
+        Assert.False(PlayerPrefs.HasKey("Losses"));
+        Assert.Equal(GameResult.Instance.finishTimes[0], GameResult.BestTime);
     }
 
     [Fact]
