@@ -54,7 +54,7 @@ public class PowerUp
 
     public bool TryPickUp(PickupObject pickup, Platformer platformer)
     {
-        return powerUpMetadata.TryPickUp(pickup, platformer);
+        return OnPickup(pickup, platformer);
     }
 
     public void Use(Platformer user, Platformer[] targets = null)

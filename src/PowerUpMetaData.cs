@@ -27,10 +27,8 @@ public abstract class PowerUpMetadata
         return v;
     }
 
-    /// <summary>
-    /// Does nothing, so PowerUp.Use has no effect for now.
-    /// </summary>
     public void UsePowerUp(Platformer user, Platformer[] targets = null)
     {
+        user.StartCoroutine(powerUp.doUse(user, targets));
     }
 }

@@ -9,7 +9,7 @@ public class PowerUpBankTests : EngineTest
     class CountedPowerUp : PowerUp
     {
         public readonly List<string> Calls = new List<string>();
-        public CountedPowerUp() : base(new Metadata()) { }
+        public CountedPowerUp(PowerUpMetadata metadata) : base(metadata) { }
         protected override bool OnUseStart(Platformer user, Platformer[] targets = null) { Calls.Add("start"); return true; }
         protected override bool OnUseUpdate(Platformer user, Platformer[] targets = null) { Calls.Add("update"); return Calls.Count < 4; }
         protected override void OnUseEnd(Platformer user, Platformer[] targets = null) { Calls.Add("end"); base.OnUseEnd(user, targets); }
@@ -22,7 +22,7 @@ public class PowerUpBankTests : EngineTest
         Assert.Null(none);
         Assert.Null(PowerUpBank.GetRandomPowerUp());
 
-        var fish = new CountedPowerUp();
+        var fish = new CountedPowerUp(new Metadata());
         Builder.Make<PowerUpBank>("Bank", b => Builder.Set(b, "PowerUpBankItems", new List<PowerUpBankItem> { new PowerUpBankItem { PickupName = "Fish", PowerUpPrefab = fish } }));
 
         Assert.True(PowerUpBank.TryGetPowerUp("Fish", out PowerUp found));
@@ -32,15 +32,25 @@ public class PowerUpBankTests : EngineTest
     }
 
     [Fact]
-    public void DoUseStartsUpdatesOncePerFrameWhileAskedAndEnds()
+    public void APickedUpPowerUpRunsItsLifeCycleOnTheUserAndThenDestroysItsEffect()
     {
-        var powerUp = new CountedPowerUp();
-        Builder.Make<AwakeStartTest>("Runner").StartCoroutine(powerUp.doUse(null));
-        Assert.Equal(new[] { "start" }, powerUp.Calls);
+        Platformer user = LoadLevel1().clientPlatformer.Platformer;
+        var metadata = new Metadata { PowerUpEffect = new GameObject("Effect").AddComponent<ParticleSystem>() };
+        var counted = new CountedPowerUp(metadata);
+        metadata.powerUp = counted;
+        Builder.Make<PowerUpBank>("Bank", b => Builder.Set(b, "PowerUpBankItems", new List<PowerUpBankItem> { new PowerUpBankItem { PickupName = "Fish", PowerUpPrefab = counted } }));
+
+        PowerUpBank.TryGetPowerUp("Fish", out PowerUp powerUp);
+        Assert.True(powerUp.TryPickUp(null, user));
+        ParticleSystem effect = GameObject.Find("Effect(Clone)").GetComponent<ParticleSystem>();
+        powerUp.Use(user);
+        Assert.Equal(new[] { "start" }, counted.Calls);
 
         Engine.Step(Frame);
-        Assert.Equal(new[] { "start", "update" }, powerUp.Calls);
+        Assert.Equal(new[] { "start", "update" }, counted.Calls);
+        Assert.True(effect != null);
         Run(1f);
-        Assert.Equal(new[] { "start", "update", "update", "update", "end" }, powerUp.Calls);
+        Assert.Equal(new[] { "start", "update", "update", "update", "end" }, counted.Calls);
+        Assert.True(effect == null);
     }
 }
