@@ -31,7 +31,8 @@ public static class Level1
 
         Make<AudioManager>("AudioManager", a => a.sounds = Sounds(
             "Click", "PowerUpCollected", "PlatformCreate", "PlatformCreateTree", "PlatformDestroyed",
-            "PlatformUnspawn", "PenguinHitPlatform", "dodoWin", "mammothWin"));
+            "PlatformUnspawn", "PenguinHitPlatform", "dodoWin", "mammothWin",
+            "dodoStepA", "dodoStepB", "mammothStepA", "mammothStepB"));
 
         RuntimeAnimatorController dodo = RacerController("Dodo"), mammoth = RacerController("Mammoth");
         HUDController hud = Make<HUDController>("HUD", h =>
@@ -171,7 +172,7 @@ public static class Level1
     public static RuntimeAnimatorController RacerController(string name)
     {
         return Controller(name,
-            State("Run"),
+            Events(State("Run"), (0.25f, "DoStepA"), (0.75f, "DoStepB")),
             State("Idle", "Idle"),
             State("JumpWindup", "Jump", 0.1f, "Jumping"),
             State("Jumping", null, 0.5f, "Run", ScriptableObject.CreateInstance<JumpWindupSMB>()),
@@ -184,7 +185,7 @@ public static class Level1
         return Controller(name,
             State("Spawning"),
             State("Idle", "Spawned"),
-            State("Despawn", "Despawned", 0.3f, "Gone", ScriptableObject.CreateInstance<DespawnOnEndSMB>()),
+            Events(State("Despawn", "Despawned", 0.3f, "Gone", ScriptableObject.CreateInstance<DespawnOnEndSMB>()), (0.2f, "DoUnSpawnSound")),
             State("Destroyed", "Destroyed", 0.3f, "Gone", ScriptableObject.CreateInstance<DespawnOnEndSMB>()),
             State("Gone"));
     }

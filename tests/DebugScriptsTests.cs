@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using Lean.Pool;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class DebugScriptsTests : EngineTest
@@ -19,14 +20,17 @@ public class DebugScriptsTests : EngineTest
         Debug.Output = log;
         try
         {
-            Builder.Make<AwakeStartTest>("Test");
+            Object.DontDestroyOnLoad(Builder.Make<AwakeStartTest>("Kept").gameObject);
+            Engine.Step(Frame);
+            SceneManager.RegisterBuilder("Next", () => Builder.Make<AwakeStartTest>("New"));
+            SceneManager.LoadScene("Next");
             Engine.Step(Frame);
         }
         finally
         {
             Debug.Output = null;
         }
-        Assert.Equal(new[] { "Constructor", "Awake", "Start" }, log.ToString().Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
+        Assert.Equal(new[] { "Constructor", "Awake", "Start", "Constructor", "Awake", "OnLevelWasLoaded", "OnLevelWasLoaded" }, log.ToString().Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
     }
 
     [Fact]

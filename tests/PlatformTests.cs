@@ -55,6 +55,7 @@ public class PlatformTests : EngineTest
         Run(0.4f);
         Assert.Empty(player.Platformer.SpawnedPlatforms);
         Assert.False(platform.gameObject.activeSelf);
+        Assert.Equal("PlatformUnspawn", platform.platformSFXSource.clip.name);
 
         player.Platformer.platformVariations = new[] { Level1.PlatformController("tree4") };
         player.SendCreatePlatform(new Vector3(0f, 2f, 0f), true);

@@ -52,7 +52,7 @@ public class RaceTests : EngineTest
     }
 
     [Fact]
-    public void RacerRunsLandsJumpsAfterTheWindupAndStopsWhenFrozen()
+    public void RacerRunsWithStepSoundsLandsJumpsAfterTheWindupAndStopsWhenFrozen()
     {
         LoadLevel1();
         StopBot();
@@ -62,6 +62,8 @@ public class RaceTests : EngineTest
         Assert.Equal(-2f, player.transform.position.y, 3);
         Assert.Equal(4f, player.Rigidbody.velocity.x);
         Assert.False(player.Physics.inMidAirMobile());
+        Assert.StartsWith("dodoStep", player.Physics.PhysicsSFXSource.clip.name);
+        Assert.StartsWith("mammothStep", Racer(1).Physics.PhysicsSFXSource.clip.name);
 
         player.DoJump();
         Engine.Step(Frame);

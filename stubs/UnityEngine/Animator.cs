@@ -4,7 +4,10 @@
 // runtimeAnimatorController gives the animator its own copies of the behaviours and enters the first
 // state. Each frame a set trigger moves to its state (OnStateExit, then OnStateEnter); otherwise the
 // state plays (OnStateUpdate with normalizedTime = time in the state / its length) and moves on to
-// its follower once it has played. Floats, integers and layer weights are held.
+// its follower once it has played. A state's animation events (a normalized time and a method name,
+// as a clip's events are) are sent to the animator's object, as SendMessage sends them, when the
+// state's time passes them, on each loop of a state that has no follower. Floats, integers and layer
+// weights are held.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,6 +20,7 @@ namespace UnityEngine
         public float length = 1f;
         public string next;
         public StateMachineBehaviour[] behaviours = new StateMachineBehaviour[0];
+        public (float time, string method)[] events = new (float, string)[0];
     }
 
     public class RuntimeAnimatorController : Object
@@ -143,9 +147,16 @@ namespace UnityEngine
                 Move(IndexOfTrigger(id));
                 return;
             }
-            m_Time += dt;
-            foreach (StateMachineBehaviour b in m_Behaviours[m_State]) b.OnStateUpdate(this, Info(), 0);
             AnimatorState current = m_Built.states[m_State];
+            float from = m_Time / current.length;
+            m_Time += dt;
+            float to = m_Time / current.length;
+            foreach (var e in current.events)
+            {
+                bool passed = current.next == null ? Mathf.FloorToInt(to - e.time) > Mathf.FloorToInt(from - e.time) : from < e.time && e.time <= to;
+                if (passed) gameObject.SendMessage(e.method);
+            }
+            foreach (StateMachineBehaviour b in m_Behaviours[m_State]) b.OnStateUpdate(this, Info(), 0);
             if (current.next != null && m_Time >= current.length) Move(m_Built.states.FindIndex(s => s.name == current.next));
         }
     }
