@@ -127,9 +127,6 @@ public class GameController : PunBehaviour
 
         // Reset the results from previous match, important for play again
         GameResult.ResetResults();
-        // Finish times are measured from here, so they include any wait between scene start and
-        // the race starting.
-        raceStartTime = Time.time;
 
         mainCamera = Camera.main;
 
@@ -364,6 +361,8 @@ public class GameController : PunBehaviour
 
     private void StartRace()
     {
+        // Finish times are measured from here, not from the scene start.
+        raceStartTime = Time.time;
         // Only the master spawns players and starts the race; other clients get both through
         // buffered RPCs.
         if (PhotonNetwork.isMasterClient)

@@ -200,6 +200,11 @@ public class NetworkManager : PunBehaviour
     public override void OnJoinedRoom()
     {
         Debug.Log("OnJoinedRoom() called by PUN. Now this client is in a room.");
+        // A player who joins a room that is then full starts the same countdown as the others
+        if (PhotonNetwork.room.PlayerCount == maxPlayersPerRoom)
+        {
+            StartCoroutine("BeforeRaceCountdown");
+        }
     }
 
     public override void OnPhotonPlayerConnected(PhotonPlayer newPlayer)
@@ -233,8 +238,10 @@ public class NetworkManager : PunBehaviour
 
     public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
-        // Any opponent leaving sends this client back to the lobby, even mid-race.
+        // Any opponent leaving sends this client out of the room and back to the lobby, even
+        // mid-race.
         SceneManager.LoadScene("Lobby");
+        PhotonNetwork.LeaveRoom();
     }
 
     public override void OnJoinedLobby()

@@ -141,6 +141,9 @@ public class NetworkPlatformer : Photon.MonoBehaviour
     /// </summary>
     public void StartRacing()
     {
+        // Layer 1 holds the frozen pose: weight 0 here hides it on every client, and Freeze sets
+        // it back to 1.
+        _animator.SetLayerWeight(1, 0);
         if (!PhotonNetwork.isMasterClient)
         {
             return;
@@ -151,8 +154,6 @@ public class NetworkPlatformer : Photon.MonoBehaviour
         _body.isKinematic = false;
         _physics.enabled = true;
         _platformer.enabled = true;
-        // Layer 1 holds the frozen pose: weight 0 here hides it, and Freeze sets it back to 1.
-        _animator.SetLayerWeight(1, 0);
     }
 
     /// <summary>

@@ -165,6 +165,10 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
     [SerializeField]
     public IEnumerator doSnowflake(NetworkPlatformer target, float duration)
     {
+        if (target == null)
+        {
+            yield break;
+        }
         // The effect sits at y = 5 above the target's x; the ice cube sits 0.4 above the target.
         Vector3 effectVector = new Vector3(0, 5, 0);
         Vector3 iceCubePosition = target.transform.position;
@@ -193,6 +197,10 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
     ///Icicles Power up function
     public IEnumerator doIcicles(NetworkPlatformer target, float duration)
     {
+        if (target == null)
+        {
+            yield break;
+        }
         Vector3 effectVector = new Vector3(0, 5, 0);
         // The icicles appear 2 units ahead of the target.
         effectVector.x = target.transform.position.x + 2;
@@ -243,9 +251,9 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
         else
         {
             bool boolean = (bool)stream.ReceiveNext();
-            if (boolean == false && inCooldown == true)
+            if (boolean != inCooldown)
             {
-                pickupRenderer.color = enabled;
+                pickupRenderer.color = boolean ? disabled : enabled;
             }
             inCooldown = boolean;
         }

@@ -221,20 +221,23 @@ public PlayerInfo playerInfo {
 
     public void DoJumpOrCreatePlatform(Vector3 createPosition)
     {
-        // Mixes Time.time with lastCreationTime, which DoCreatePlatform sets from network time.
-        if (_physics.inMidAirMobile() && Time.time - lastCreationTime > creationCooldown) {
-            DestroyPlatform(_currentPlatformID); // only destroy platform if we are gonna create a new one
+        // Network time, as DoCreatePlatform sets lastCreationTime from it.
+        if (_physics.inMidAirMobile() && PhotonNetwork.time - lastCreationTime > creationCooldown) {
             Collider2D collider = Physics2D.OverlapCircle(new Vector2(createPosition.x, createPosition.y), 0.3f, builtPlatLayer);
             if(collider && collider.gameObject) {
                 return;
             }
+            DestroyPlatform(_currentPlatformID); // only destroy platform if we are gonna create a new one
             // Subtracting the camera z places the platform at depth 0 relative to a camera at
             // negative z, e.g. z -10 gives +10.
             var obj = platformPool.Spawn(createPosition - Vector3.forward * Camera.main.transform.position.z, Quaternion.identity, null);
             var platform = obj.GetComponent<PlatformBehavior>();
             platform.owner = this;
-            creationTime = Time.time;
-            lastCreationTime = Time.time;
+            _currentPlatformID = GetUnusedPlatformKey();
+            platform.platformID = _currentPlatformID;
+            SpawnedPlatforms.Add(_currentPlatformID, platform);
+            creationTime = PhotonNetwork.time;
+            lastCreationTime = PhotonNetwork.time;
         }
     }
     public void DoWin()
@@ -300,9 +303,8 @@ public PlayerInfo playerInfo {
             platform.changeSpriteLayer(platformSpriteOverrideLayerName);
         }
 
-        if(platformVariations != null) {
-            // Range with int arguments excludes the upper bound, so every index is valid; an empty
-            // array would throw.
+        if(platformVariations != null && platformVariations.Length > 0) {
+            // Range with int arguments excludes the upper bound, so every index is valid.
             int index = UnityEngine.Random.Range(0, platformVariations.Length);
             platform.changeSkin(platformVariations[index]);
         }

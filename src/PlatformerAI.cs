@@ -56,6 +56,7 @@ public class PlatformerAI : MonoBehaviour
         _platformer.Physics.onPlayerJump.AddListener(() => {
             _dummy.PredictJump();
             tempCoroutine = StartCoroutine(CreateNextPlatform());
+            creatingPlatform = tempCoroutine;
         });
     }
     private void Update() {
@@ -79,7 +80,6 @@ public class PlatformerAI : MonoBehaviour
         // Only a running build is replaced, so at most one scheduled build survives.
         if(!(creatingPlatform == null)) {
             StopCoroutine(creatingPlatform);
-            creatingPlatform = tempCoroutine;
         }
         var maintainHeight = 0f;
         var maintainDistance = 5;
@@ -168,8 +168,8 @@ public class PlatformerAI : MonoBehaviour
     /// Target platform is about to reach us
     /// </summary>
     private void EnemyDestroys() {
-        // Uses Time.time although creationTime is set from network time elsewhere.
-        if(TargetInRange() && Time.time - _target.creationTime > 0.3f) { // inceased time to destroy so he can return to action quicky after simple jump
+        // Network time, as creationTime is set from it.
+        if(TargetInRange() && PhotonNetwork.time - _target.creationTime > 0.3f) { // inceased time to destroy so he can return to action quicky after simple jump
             onDestroyedPlatform.Invoke();
         }
         float randomTime = Random.Range(1f, 3f);

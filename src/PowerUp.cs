@@ -41,7 +41,7 @@ public class PowerUp
     {
         if(effectParticle != null)
         {
-            GameObject.Destroy(effectParticle);
+            GameObject.Destroy(effectParticle.gameObject);
         }
         
     }

@@ -55,6 +55,8 @@ public class Statistics : MonoBehaviour
         else
         {
             float time = PlayerPrefs.GetFloat("BestTime");
+            // Rounded to hundredths first, so that .995 carries into the seconds.
+            time = Mathf.RoundToInt(time * 100) / 100f;
             // Example: 75.456 s gives mins 1, secs 15 and hundredths round(45.6) = 46, shown as
             // 01:15.46.
             int mins = Mathf.FloorToInt(time / 60);

@@ -41,6 +41,24 @@ public class BotTests : EngineTest
     }
 
     [Fact]
+    public void ASecondJumpStopsTheBuildThatTheFirstJumpStillAwaits()
+    {
+        LoadLevel1();
+        NetworkPlatformer bot = Racer(1);
+        // A taller view, so that neither jump turns back at its top
+        Camera.main.orthographicSize = 15f;
+        Place(bot, 0f, -2f);
+        Engine.Step(Frame);
+        bot.Physics.JumpWindupEnded();
+        Run(0.3f);
+        bot.Physics.JumpWindupEnded();
+        Run(0.9f);
+        Assert.Empty(bot.Platformer.SpawnedPlatforms);
+        Run(0.6f);
+        Assert.Single(bot.Platformer.SpawnedPlatforms);
+    }
+
+    [Fact]
     public void InTheRaceTheBotJumpsOutOfTheWaterAndBuildsAlongItsArc()
     {
         LoadLevel1();

@@ -93,6 +93,36 @@ public class OnlineTests : EngineTest
         PhotonNetwork.RemotePlayerLeaves(guest);
         Engine.Step(Frame);
         Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        Assert.Null(PhotonNetwork.room);
+        Assert.Empty(PhotonNetwork.GetRoomList());
+        Assert.False(PlayerPrefs.HasKey("Losses"));
+    }
+
+    [Fact]
+    public void JoiningARoomThatIsThenFullCountsDownToTheRace()
+    {
+        Level1.Register();
+        PhotonNetwork.OpenRemoteRoom("Race", 2);
+        Lobby lobby = OpenLobby();
+        lobby.roomNameInput.text = "Race";
+        lobby.OnJoinRoomTap();
+        Run(3.1f);
+        Assert.Equal("Level1", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.isMasterClient);
+    }
+
+    [Fact]
+    public void AnOnlineRaceIsTimedFromItsStartNotFromTheSceneLoad()
+    {
+        PhotonNetwork.ConnectUsingSettings("1.0");
+        PhotonNetwork.CreateRoom("Race", new RoomOptions { MaxPlayers = 2 }, TypedLobby.Default);
+        PhotonNetwork.RemotePlayerJoins("Guest");
+        GameController game = LoadLevel1();
+        Run(2f);
+        game.FinishedCountdown();
+        Place(Racer(0), 56f, 3f);
+        Run(5f);
+        Assert.InRange(GameResult.Instance.finishTimes[0], 0f, 2f);
     }
 
     [Fact]

@@ -21,6 +21,7 @@ public class PlatformTests : EngineTest
         player.SendCreatePlatform(new Vector3(0f, -3f, 0f), true);
         Assert.Empty(player.Platformer.SpawnedPlatforms);
 
+        player.Platformer.platformVariations = new RuntimeAnimatorController[0];
         player.SendCreatePlatform(new Vector3(0f, 2f, 0f), true);
         bot.SendCreatePlatform(new Vector3(3f, 2f, 0f), true);
         foreach (NetworkPlatformer racer in new[] { player, bot })
@@ -135,8 +136,11 @@ public class PlatformTests : EngineTest
         player.DoJump();
         Run(0.3f);
         player.Platformer.DoJumpOrCreatePlatform(new Vector3(0f, 2f, 0f));
-        PlatformBehavior platform = Object.FindObjectOfType<PlatformBehavior>();
+        PlatformBehavior platform = Only(player);
         Assert.Same(player.Platformer, platform.owner);
         Assert.Equal(2f, platform.transform.position.y);
+        Run(0.6f);
+        player.Platformer.DoJumpOrCreatePlatform(new Vector3(5f, 2f, 0f));
+        Assert.Equal(5f, Only(player).transform.position.x);
     }
 }

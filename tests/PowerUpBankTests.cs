@@ -42,7 +42,7 @@ public class PowerUpBankTests : EngineTest
 
         PowerUpBank.TryGetPowerUp("Fish", out PowerUp powerUp);
         Assert.True(powerUp.TryPickUp(null, user));
-        ParticleSystem effect = GameObject.Find("Effect(Clone)").GetComponent<ParticleSystem>();
+        GameObject effect = GameObject.Find("Effect(Clone)");
         powerUp.Use(user);
         Assert.Equal(new[] { "start" }, counted.Calls);
 

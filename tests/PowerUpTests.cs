@@ -93,6 +93,8 @@ public class PowerUpTests : EngineTest
 
         popsicle.OnPhotonSerializeView(new PhotonStream(false, new object[] { false }), null);
         Assert.Equal(1f, popsicle.pickupRenderer.color.a);
+        popsicle.OnPhotonSerializeView(new PhotonStream(false, new object[] { true }), null);
+        Assert.Equal(0f, popsicle.pickupRenderer.color.a);
     }
 
     [Fact]

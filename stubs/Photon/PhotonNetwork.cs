@@ -2,7 +2,8 @@
 // list in this process. ConnectUsingSettings connects at once (OnConnectedToMaster, then
 // OnJoinedLobby when autoJoinLobby is set). CreateRoom, JoinRoom, JoinRandomRoom and
 // JoinOrCreateRoom follow PUN's rules and raise its callbacks on every active script. Offline mode
-// makes this client the master, alone in its room. PhotonNetwork.time is Time.time. Stand-in calls
+// makes this client the master, alone in its room. LeaveRoom leaves at once, and OnLeftRoom, the
+// server's answer, comes at the end of the frame. PhotonNetwork.time is Time.time. Stand-in calls
 // for the host: OpenRemoteRoom (another client's room), RemotePlayerJoins and RemotePlayerLeaves.
 using System;
 using System.Collections.Generic;
@@ -136,6 +137,15 @@ public static class PhotonNetwork
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         return s_Rooms.Any(r => r.Name == roomName) ? JoinRoom(roomName) : CreateRoom(roomName, roomOptions, typedLobby);
+    }
+
+    public static bool LeaveRoom()
+    {
+        room.players.Remove(player);
+        if (room.PlayerCount == 0) s_Rooms.Remove(room);
+        room = null;
+        Engine.Answer(() => Callback("OnLeftRoom"));
+        return true;
     }
 
     public static void RPC(PhotonView view, string methodName, PhotonPlayer targetPlayer, bool encrypt, params object[] parameters)

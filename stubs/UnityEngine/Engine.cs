@@ -1,9 +1,9 @@
 // Stand-in for the Unity engine loop. The host calls Engine.Step to run one frame and Engine.Reset
 // to start from nothing. A frame: time advances (scaled by Time.timeScale); Start for new scripts;
 // FixedUpdate; the physics step; Update; due Invokes and coroutines; the animators; LateUpdate;
-// then WaitForEndOfFrame, pending destroys and a pending scene load. Messages are found by name,
-// private ones too. Instantiate copies what Unity serializes and points references into the
-// original hierarchy at their counterparts in the copy.
+// then WaitForEndOfFrame, pending destroys, a pending scene load and the answers that a server gave
+// meanwhile. Messages are found by name, private ones too. Instantiate copies what Unity serializes
+// and points references into the original hierarchy at their counterparts in the copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +37,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> s_Invokes = new List<Invocation>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<Object> s_ToDestroy = new List<Object>();
+        static readonly List<Action> s_Answers = new List<Action>();
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
         static int s_Frame;
 
@@ -61,6 +62,9 @@ namespace UnityEngine
             RunCoroutines(true);
             FlushDestroys();
             SceneManager.LoadPending();
+            Action[] answers = s_Answers.ToArray();
+            s_Answers.Clear();
+            foreach (Action answer in answers) answer();
             Input.EndFrame();
         }
 
@@ -76,6 +80,7 @@ namespace UnityEngine
             s_Invokes.Clear();
             s_Coroutines.Clear();
             s_ToDestroy.Clear();
+            s_Answers.Clear();
             Time.time = 0f;
             Time.deltaTime = 0f;
             Time.timeScale = 1f;
@@ -88,6 +93,9 @@ namespace UnityEngine
             Physics2D.Reset();
             PhotonNetwork.Reset();
         }
+
+        /// <summary>A server's answer, which arrives at the end of the frame.</summary>
+        internal static void Answer(Action answer) { s_Answers.Add(answer); }
 
         internal static IEnumerable<T> Live<T>() where T : Behaviour
         {
