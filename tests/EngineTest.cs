@@ -52,6 +52,15 @@ public abstract class EngineTest
         ai.CancelInvoke();
     }
 
+    /// <summary>Loads Level1 with the bot stopped and both racers frozen.</summary>
+    protected static NetworkPlatformer[] FrozenRacers()
+    {
+        LoadLevel1();
+        StopBot();
+        Racer(0).Physics.Frozen = Racer(1).Physics.Frozen = true;
+        return new[] { Racer(0), Racer(1) };
+    }
+
     protected static PlayerInfo Info(PhotonPlayer player)
     {
         PlayerInfo info = ScriptableObject.CreateInstance<PlayerInfo>();

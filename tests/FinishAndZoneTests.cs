@@ -45,11 +45,9 @@ public class FinishAndZoneTests : EngineTest
     [Fact]
     public void TutorialZonesRaiseTheirEventForAPlayerTaggedRacer()
     {
-        LoadLevel1();
-        StopBot();
+        FrozenRacers();
         NetworkPlatformer player = Racer(0), bot = Racer(1);
         player.Rigidbody.isKinematic = bot.Rigidbody.isKinematic = true;
-        player.Physics.Frozen = bot.Physics.Frozen = true;
         var raised = new List<string>();
         var zones = new Dictionary<string, string>
         {

@@ -103,10 +103,8 @@ public class PlatformTests : EngineTest
     [Fact]
     public void ASwipeDownBreaksTheEnemyPlatformItCrossesOncePerCooldown()
     {
-        LoadLevel1();
-        StopBot();
+        FrozenRacers();
         NetworkPlatformer player = Racer(0), bot = Racer(1);
-        player.Physics.Frozen = bot.Physics.Frozen = true;
         bot.SendCreatePlatform(new Vector3(0f, 2f, 0f), true);
         PlatformBehavior first = Only(bot);
 

@@ -8,14 +8,6 @@ public class PowerUpTests : EngineTest
         return GameObject.Find(name).GetComponent<PickupObject>();
     }
 
-    static NetworkPlatformer[] FrozenRacers()
-    {
-        LoadLevel1();
-        StopBot();
-        Racer(0).Physics.Frozen = Racer(1).Physics.Frozen = true;
-        return new[] { Racer(0), Racer(1) };
-    }
-
     [Fact]
     public void ThePlayersPickupReachesTheHudSlotASecondLaterAndTheBotsAtOnce()
     {

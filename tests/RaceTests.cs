@@ -106,10 +106,8 @@ public class RaceTests : EngineTest
     [Fact]
     public void CatchUpBonusIsAddedOnceWhileNoRivalIsAheadWithinRange()
     {
-        LoadLevel1();
-        StopBot();
+        FrozenRacers();
         NetworkPlatformer player = Racer(0), bot = Racer(1);
-        player.Physics.Frozen = bot.Physics.Frozen = true;
 
         Place(bot, 10f, -2f);
         Run(1.5f);
@@ -143,10 +141,8 @@ public class RaceTests : EngineTest
     [Fact]
     public void IndicatorsPointToTheSideWhereTheBotIsOffScreen()
     {
-        LoadLevel1();
-        StopBot();
+        FrozenRacers();
         NetworkPlatformer player = Racer(0), bot = Racer(1);
-        player.Physics.Frozen = bot.Physics.Frozen = true;
         ResourceHelper art = ResourceHelper.Instance;
 
         Place(bot, player.transform.position.x + 12f, -2f);
