@@ -355,7 +355,7 @@ public class GameController : PunBehaviour
     {
         if (receiver.playerInfo.isClient)
         {
-            _hud.PowerUpTransition((Vector2)mainCamera.WorldToScreenPoint(receiver.transform.position), pickup.pickupRenderer.sprite);
+            _hud.PowerUpTransition(mainCamera.WorldToScreenPoint(receiver.transform.position), pickup.pickupRenderer.sprite);
         }
     }
 

@@ -221,7 +221,7 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
         FishEffectPosition.y = FishEffectPosition.y + 0.4f;
 
         //instantiates the Effect on top of the powerup and rotates it so it will be visible if the the player changes its rotation
-        GameObject FishEffect = (GameObject)Instantiate(powerUpEffect, FishEffectPosition, Quaternion.Euler(0, -90, 0));
+        GameObject FishEffect = Instantiate(powerUpEffect, FishEffectPosition, Quaternion.Euler(0, -90, 0));
         //sets the player avatar as its parent
         FishEffect.transform.parent = user.transform;
         //gets the fish effect behavior component

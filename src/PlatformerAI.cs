@@ -29,7 +29,6 @@ public class PlatformerAI : MonoBehaviour
     private float enemyJumpTime;
 
     private Coroutine creatingPlatform = null;
-    private Coroutine tempCoroutine;
 
     private const float
     powerUpChance = 0.4f,
@@ -55,8 +54,7 @@ public class PlatformerAI : MonoBehaviour
         // Each jump predicts the arc and schedules a platform along it.
         _platformer.Physics.onPlayerJump.AddListener(() => {
             _dummy.PredictJump();
-            tempCoroutine = StartCoroutine(CreateNextPlatform());
-            creatingPlatform = tempCoroutine;
+            creatingPlatform = StartCoroutine(CreateNextPlatform());
         });
     }
     private void Update() {
@@ -78,7 +76,7 @@ public class PlatformerAI : MonoBehaviour
             yield break;
         }
         // Only a running build is replaced, so at most one scheduled build survives.
-        if(!(creatingPlatform == null)) {
+        if(creatingPlatform != null) {
             StopCoroutine(creatingPlatform);
         }
         var maintainHeight = 0f;
