@@ -117,21 +117,21 @@ public class NetworkPlatformer : Photon.MonoBehaviour
         GameController.Instance.SetDefaultSkin(player);
 
         //Update Platformer Skin
-        PlayerSkin temp;
+        PlayerSkin playerSkin;
         // Throws if the "PlayerSkin" property is missing, so SetDefaultSkin above has to run
         // first.
-        if (ResourceHelper.Instance.playerSkins.TryGetValue(player.CustomProperties["PlayerSkin"].ToString(), out temp))
+        if (ResourceHelper.Instance.playerSkins.TryGetValue(player.CustomProperties["PlayerSkin"].ToString(), out playerSkin))
         {
-            Platformer.playerInfo.playerSkin = temp;
+            Platformer.playerInfo.playerSkin = playerSkin;
 
-            _animator.runtimeAnimatorController = temp.controller;
+            _animator.runtimeAnimatorController = playerSkin.controller;
         }
 
         //Update Platform Skin
-        PlatformSkin tempP;
-        if (ResourceHelper.Instance.platformSkins.TryGetValue(player.CustomProperties["PlatformSkin"].ToString(), out tempP))
+        PlatformSkin platformSkin;
+        if (ResourceHelper.Instance.platformSkins.TryGetValue(player.CustomProperties["PlatformSkin"].ToString(), out platformSkin))
         {
-            _platformer.platformVariations = tempP.platformVariations;
+            _platformer.platformVariations = platformSkin.platformVariations;
         }
     }
 

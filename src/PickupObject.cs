@@ -250,12 +250,12 @@ public class PickupObject : Photon.MonoBehaviour, IPunObservable
         }
         else
         {
-            bool boolean = (bool)stream.ReceiveNext();
-            if (boolean != inCooldown)
+            bool receivedCooldown = (bool)stream.ReceiveNext();
+            if (receivedCooldown != inCooldown)
             {
-                pickupRenderer.color = boolean ? disabled : enabled;
+                pickupRenderer.color = receivedCooldown ? disabled : enabled;
             }
-            inCooldown = boolean;
+            inCooldown = receivedCooldown;
         }
     }
 }

@@ -12,9 +12,9 @@ public class PowerUp
     private ParticleSystem effectParticle;
     [Tooltip("Duration for continuous power ups.")]
     public float duration;
-    public PowerUp(PowerUpMetadata powerUp)
+    public PowerUp(PowerUpMetadata metadata)
     {
-        powerUpMetadata = powerUp;
+        powerUpMetadata = metadata;
     }
 
     public virtual bool OverrideSlot { get; set; }

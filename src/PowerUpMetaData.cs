@@ -20,11 +20,11 @@ public abstract class PowerUpMetadata
     {
         // Each call builds a new PowerUp from this metadata.
         PowerUp thepowerUp = new PowerUp(this);
-        bool v = thepowerUp.TryPickUp(pickup, platformer);
+        bool pickedUp = thepowerUp.TryPickUp(pickup, platformer);
 
-        if (overridesSlot && v) {
+        if (overridesSlot && pickedUp) {
             }
-        return v;
+        return pickedUp;
     }
 
     public void UsePowerUp(Platformer user, Platformer[] targets = null)

@@ -61,8 +61,8 @@ public class Statistics : MonoBehaviour
             // 01:15.46.
             int mins = Mathf.FloorToInt(time / 60);
             int secs = Mathf.FloorToInt(time % 60);
-            int millis = Mathf.RoundToInt((time - (int)time) * 100);
-            bestTimeText.text += string.Format(timeFormat, mins, secs, millis);
+            int hundredths = Mathf.RoundToInt((time - (int)time) * 100);
+            bestTimeText.text += string.Format(timeFormat, mins, secs, hundredths);
         }
 
 
